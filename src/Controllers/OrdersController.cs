@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using EJGrid.Models;
 using System;
 using System.Collections.Generic;

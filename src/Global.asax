@@ -1,0 +1,1 @@
+<%@ Application Inherits="EJGrid.MvcApplication" Language="C#" %>
