@@ -5,6 +5,7 @@ using System.Web.Routing;
 using EJGrid.Models;
 using Microsoft.AspNet.OData.Builder;
 using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.SignalR;
 
 namespace EJGrid
 {
@@ -22,7 +23,7 @@ namespace EJGrid
                 config.Routes.MapHttpRoute("Export", "api/{controller}/{action}");
                 config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             });
-            RouteTable.Routes.MapHubs();
+            RouteTable.Routes.Add(new Route("signalr", new HubHandler()));
             RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Testing", action = "Index", id = UrlParameter.Optional });
         }
     }

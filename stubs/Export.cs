@@ -44,12 +44,8 @@ namespace Syncfusion.EJ.Export
         public static List<string[]> Rows(GridProperties grid, IEnumerable data, bool hiddenColumns)
         {
             var columns = grid.Columns.Where(c => c.Visible || hiddenColumns).ToList();
-            var rows = new List<string[]> { columns.Select(c => c.HeaderText).ToArray() };
-            foreach (object item in data)
-            {
-                rows.Add(columns.Select(c => Convert.ToString(item.GetType().GetProperty(c.Field).GetValue(item))).ToArray());
-            }
-            return rows;
+            return new[] { columns.Select(c => c.HeaderText).ToArray() }
+                .Concat(data.Cast<object>().Select(item => columns.Select(c => Convert.ToString(item.GetType().GetProperty(c.Field).GetValue(item))).ToArray())).ToList();
         }
 
         public static void Send(MemoryStream file, string fileName, string contentType)
@@ -72,14 +68,7 @@ namespace Syncfusion.EJ.Export
             var file = new MemoryStream();
             using (var book = new XLWorkbook())
             {
-                var sheet = book.AddWorksheet("Sheet1");
-                for (int i = 0; i < rows.Count; i++)
-                {
-                    for (int j = 0; j < rows[i].Length; j++)
-                    {
-                        sheet.Cell(i + 1, j + 1).Value = rows[i][j];
-                    }
-                }
+                book.AddWorksheet("Sheet1").Cell(1, 1).InsertData(rows);
                 book.SaveAs(file);
             }
             ExportFile.Send(file, fileName, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");

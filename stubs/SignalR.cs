@@ -1,5 +1,5 @@
-// Stand-in for ASP.NET SignalR, which can't run here (no Owin): calls on a hub's clients are queued in
-// memory for the connections they reach, and clients fetch them over GET /signalr.
+// Stand-in for SignalR, which can't run here: calls on a hub's clients are queued in memory for the
+// connections they reach, and clients fetch them over GET /signalr.
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -35,7 +35,6 @@ namespace Microsoft.AspNet.SignalR
 
     public class ClientProxy : DynamicObject
     {
-        internal static Dictionary<string, string> Hubs = new Dictionary<string, string>();
         internal static Dictionary<string, List<object>> Messages = new Dictionary<string, List<object>>();
         string hub, connectionId;
 
@@ -49,7 +48,7 @@ namespace Microsoft.AspNet.SignalR
         {
             lock (Messages)
             {
-                foreach (var id in Hubs.Keys.Where(id => Hubs[id] == hub && (connectionId == null || id == connectionId)))
+                foreach (var id in Messages.Keys.Where(id => id.StartsWith(hub + ".") && (connectionId == null || id == connectionId)))
                 {
                     Messages[id].Add(new { Hub = hub, Method = binder.Name, Args = args });
                 }
@@ -61,15 +60,10 @@ namespace Microsoft.AspNet.SignalR
 
     public class ConnectionManager
     {
-        public HubContext GetHubContext(string hubName)
+        public Hub GetHubContext(string hubName)
         {
-            return new HubContext { Clients = new HubConnectionContext { All = new ClientProxy(hubName, null) } };
+            return new Hub { Clients = new HubConnectionContext { All = new ClientProxy(hubName, null) } };
         }
-    }
-
-    public class HubContext
-    {
-        public HubConnectionContext Clients { get; set; }
     }
 
     public static class GlobalHost
@@ -95,10 +89,9 @@ namespace Microsoft.AspNet.SignalR
             if (id == null)
             {
                 Type type = context.ApplicationInstance.GetType().BaseType.Assembly.GetTypes().First(t => t.Name == name && t.IsSubclassOf(typeof(Hub)));
-                id = Guid.NewGuid().ToString();
+                id = name + "." + Guid.NewGuid();
                 lock (ClientProxy.Messages)
                 {
-                    ClientProxy.Hubs[id] = name;
                     ClientProxy.Messages[id] = new List<object>();
                 }
                 var hub = (Hub)Activator.CreateInstance(type);
@@ -114,17 +107,6 @@ namespace Microsoft.AspNet.SignalR
             }
             context.Response.ContentType = "application/json";
             context.Response.Write(new JavaScriptSerializer().Serialize(new { ConnectionId = id, Messages = messages }));
-        }
-    }
-}
-
-namespace System.Web.Routing
-{
-    public static class SignalRRouteExtensions
-    {
-        public static void MapHubs(this RouteCollection routes)
-        {
-            routes.Add(new Route("signalr", new Microsoft.AspNet.SignalR.HubHandler()));
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in EF6 provider for SQLite, in place of SQL Server, which can't be had here: writes SQLite SQL for the
-// command trees that the orders jobs produce and runs it through Mono.Data.Sqlite.
+// Stand-in EF6 provider for SQLite in place of SQL Server, which can't be had here: writes SQLite SQL for the
+// command trees of the orders jobs and runs it through Mono.Data.Sqlite.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,6 +9,7 @@ using System.Data.Entity.Core.Common.CommandTrees;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.SqlServer;
 using System.Linq;
+using static System.Data.Entity.Core.Common.CommandTrees.DbExpressionKind;
 
 namespace EJGrid.Data
 {
@@ -28,13 +29,7 @@ namespace EJGrid.Data
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
         {
-            var command = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateCommand();
-            foreach (var parameter in commandTree.Parameters)
-            {
-                SqlWriter.Parameter(command, parameter.Key, parameter.Value, null);
-            }
-            command.CommandText = new SqlWriter { Command = command }.Write(commandTree);
-            return CreateCommandDefinition(command);
+            return CreateCommandDefinition(new SqlWriter().Write(commandTree));
         }
     }
 
@@ -42,17 +37,49 @@ namespace EJGrid.Data
     {
         static readonly Dictionary<DbExpressionKind, string> Operators = new Dictionary<DbExpressionKind, string>
         {
-            { DbExpressionKind.Equals, "=" }, { DbExpressionKind.NotEquals, "<>" },
-            { DbExpressionKind.LessThan, "<" }, { DbExpressionKind.LessThanOrEquals, "<=" },
-            { DbExpressionKind.GreaterThan, ">" }, { DbExpressionKind.GreaterThanOrEquals, ">=" },
-            { DbExpressionKind.And, "AND" }, { DbExpressionKind.Or, "OR" },
-            { DbExpressionKind.Plus, "+" }, { DbExpressionKind.Minus, "-" }, { DbExpressionKind.Multiply, "*" },
-            { DbExpressionKind.Divide, "/" }, { DbExpressionKind.Modulo, "%" }
+            { DbExpressionKind.Equals, "=" }, { NotEquals, "<>" }, { LessThan, "<" },
+            { LessThanOrEquals, "<=" }, { GreaterThan, ">" }, { GreaterThanOrEquals, ">=" },
+            { And, "AND" }, { Or, "OR" }, { Plus, "+" }, { Minus, "-" },
+            { Multiply, "*" }, { Divide, "/" }, { Modulo, "%" }
         };
-        public DbCommand Command;
+        DbCommand command = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateCommand();
         bool bare;
 
-        public static string Parameter(DbCommand command, string name, TypeUsage type, object value)
+        public DbCommand Write(DbCommandTree tree)
+        {
+            foreach (var parameter in tree.Parameters)
+            {
+                Parameter(parameter.Key, parameter.Value, null);
+            }
+            var query = tree as DbQueryCommandTree;
+            var insert = tree as DbInsertCommandTree;
+            var update = tree as DbUpdateCommandTree;
+            bare = query == null;
+            if (query != null)
+            {
+                command.CommandText = Sql(query.Query);
+            }
+            else if (insert != null)
+            {
+                var clauses = insert.SetClauses.Cast<DbSetClause>();
+                command.CommandText = "INSERT INTO " + Sql(insert.Target.Expression) + " (" + string.Join(", ", clauses.Select(c => Sql(c.Property))) + ") VALUES ("
+                    + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ")" + (insert.Returning == null ? "" : "; SELECT " + Columns(insert.Returning)
+                    + " FROM " + Sql(insert.Target.Expression) + " WHERE rowid = last_insert_rowid()");
+            }
+            else if (update != null)
+            {
+                command.CommandText = "UPDATE " + Sql(update.Target.Expression) + " SET "
+                    + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(c => Sql(c.Property) + " = " + Sql(c.Value))) + " WHERE " + Sql(update.Predicate);
+            }
+            else
+            {
+                var delete = (DbDeleteCommandTree)tree;
+                command.CommandText = "DELETE FROM " + Sql(delete.Target.Expression) + " WHERE " + Sql(delete.Predicate);
+            }
+            return command;
+        }
+
+        string Parameter(string name, TypeUsage type, object value)
         {
             var parameter = command.CreateParameter();
             parameter.ParameterName = name;
@@ -65,31 +92,6 @@ namespace EJGrid.Data
             return "@" + name;
         }
 
-        public string Write(DbCommandTree tree)
-        {
-            var query = tree as DbQueryCommandTree;
-            if (query != null)
-            {
-                return Sql(query.Query);
-            }
-            bare = true;
-            var modification = (DbModificationCommandTree)tree;
-            string table = Sql(modification.Target.Expression);
-            var insert = tree as DbInsertCommandTree;
-            if (insert != null)
-            {
-                var clauses = insert.SetClauses.Cast<DbSetClause>();
-                return "INSERT INTO " + table + " (" + string.Join(", ", clauses.Select(c => Sql(c.Property))) + ") VALUES (" + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ")"
-                    + (insert.Returning == null ? "" : "; SELECT " + Columns(insert.Returning) + " FROM " + table + " WHERE rowid = last_insert_rowid()");
-            }
-            var update = tree as DbUpdateCommandTree;
-            if (update != null)
-            {
-                return "UPDATE " + table + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(c => Sql(c.Property) + " = " + Sql(c.Value))) + " WHERE " + Sql(update.Predicate);
-            }
-            return "DELETE FROM " + table + " WHERE " + Sql(((DbDeleteCommandTree)tree).Predicate);
-        }
-
         string Sql(DbExpression e)
         {
             string op;
@@ -100,62 +102,59 @@ namespace EJGrid.Data
             }
             switch (e.ExpressionKind)
             {
-                case DbExpressionKind.Scan:
+                case Scan:
                     return "\"" + ((DbScanExpression)e).Target.Name + "\"";
-                case DbExpressionKind.Property:
+                case Property:
                     var property = (DbPropertyExpression)e;
                     return (bare ? "" : Sql(property.Instance) + ".") + "\"" + property.Property.Name + "\"";
-                case DbExpressionKind.VariableReference:
+                case VariableReference:
                     return ((DbVariableReferenceExpression)e).VariableName;
-                case DbExpressionKind.ParameterReference:
+                case ParameterReference:
                     return "@" + ((DbParameterReferenceExpression)e).ParameterName;
-                case DbExpressionKind.Constant:
-                    return Parameter(Command, "c" + Command.Parameters.Count, e.ResultType, ((DbConstantExpression)e).Value);
-                case DbExpressionKind.Null:
+                case Constant:
+                    return Parameter("c" + command.Parameters.Count, e.ResultType, ((DbConstantExpression)e).Value);
+                case Null:
                     return "NULL";
-                case DbExpressionKind.Not:
+                case Not:
                     return "(NOT " + Sql(((DbNotExpression)e).Argument) + ")";
-                case DbExpressionKind.IsNull:
+                case IsNull:
                     return "(" + Sql(((DbIsNullExpression)e).Argument) + " IS NULL)";
-                case DbExpressionKind.Like:
+                case Like:
                     var like = (DbLikeExpression)e;
                     return "(" + Sql(like.Argument) + " LIKE " + Sql(like.Pattern) + " ESCAPE " + Sql(like.Escape) + ")";
-                case DbExpressionKind.Case:
+                case Case:
                     var choice = (DbCaseExpression)e;
                     return "(CASE" + string.Concat(choice.When.Select((w, i) => " WHEN " + Sql(w) + " THEN " + Sql(choice.Then[i]))) + " ELSE " + Sql(choice.Else) + " END)";
-                case DbExpressionKind.Filter:
+                case Filter:
                     var filter = (DbFilterExpression)e;
                     return "SELECT * FROM " + From(filter.Input) + " WHERE " + Sql(filter.Predicate);
-                case DbExpressionKind.Project:
+                case Project:
                     var project = (DbProjectExpression)e;
                     return "SELECT " + Columns(project.Projection) + " FROM " + From(project.Input);
-                case DbExpressionKind.Sort:
+                case Sort:
                     var sort = (DbSortExpression)e;
                     return "SELECT * FROM " + From(sort.Input) + OrderBy(sort.SortOrder);
-                case DbExpressionKind.Skip:
+                case Skip:
                     var skip = (DbSkipExpression)e;
                     return "SELECT * FROM " + From(skip.Input) + OrderBy(skip.SortOrder) + " LIMIT -1 OFFSET " + Sql(skip.Count);
-                case DbExpressionKind.Limit:
+                case Limit:
                     var limit = (DbLimitExpression)e;
-                    return "SELECT * FROM " + Source(limit.Argument) + " LIMIT " + Sql(limit.Limit);
-                case DbExpressionKind.GroupBy:
+                    return "SELECT * FROM (" + Sql(limit.Argument) + ") LIMIT " + Sql(limit.Limit);
+                case GroupBy:
                     var group = (DbGroupByExpression)e;
-                    var keys = group.Keys.Select(Sql).ToList();
-                    var values = keys.Concat(group.Aggregates.Select(a => ((DbFunctionAggregate)a).Function.Name.EndsWith("Count") ? "COUNT(" + Sql(a.Arguments[0]) + ")" : throw new NotSupportedException(((DbFunctionAggregate)a).Function.Name)));
-                    return "SELECT " + Columns(values, ((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType) + " FROM " + Source(group.Input.Expression) + " AS " + group.Input.VariableName
-                        + (keys.Any() ? " GROUP BY " + string.Join(", ", keys) : "");
+                    if (group.Keys.Count == 0 && group.Aggregates.All(a => ((DbFunctionAggregate)a).Function.Name.EndsWith("Count")))
+                    {
+                        return "SELECT " + Columns(group.Aggregates.Select(a => "COUNT(" + Sql(a.Arguments[0]) + ")"), ((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType)
+                            + " FROM (" + Sql(group.Input.Expression) + ") AS " + group.Input.VariableName;
+                    }
+                    break;
             }
             throw new NotSupportedException(e.ExpressionKind.ToString());
         }
 
-        string Source(DbExpression e)
-        {
-            return e is DbScanExpression ? Sql(e) : "(" + Sql(e) + ")";
-        }
-
         string From(DbExpressionBinding binding)
         {
-            return Source(binding.Expression) + " AS " + binding.VariableName;
+            return "(" + Sql(binding.Expression) + ") AS " + binding.VariableName;
         }
 
         string OrderBy(IList<DbSortClause> keys)
