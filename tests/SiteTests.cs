@@ -114,7 +114,7 @@ namespace EJGrid.Tests
         [Fact]
         public void OrdersQueryFiltersSortsPagesCountsAndSelects()
         {
-            Assert.Equal(new[] { 10250, 10253, 10255 }, Ids("$filter=Freight gt 50 and ShipCountry eq 'Brazil' or EmployeeID eq 9"));
+            Assert.Equal(new[] { 10250, 10253, 10255 }, Ids("$filter=Freight mul 2 gt 100 and ShipCountry eq 'Brazil' or EmployeeID eq 9"));
             Assert.Equal(new[] { 10250, 10253 }, Ids("$filter=contains(ShipCity,'Jan')"));
             Assert.Equal(new[] { 10250, 10253 }, Ids("$orderby=Freight desc&$top=2&$skip=1"));
             var counted = Get("odata/Orders?$filter=Freight gt 30&$count=true&$top=1&$select=ShipCity");
