@@ -88,7 +88,7 @@ namespace EJGrid.Controllers
         // PUT: odata/Orders(5)
         public async Task<Order> Put(int key, Order order)
         {
-            Order Order= await db.Orders.FindAsync(order.OrderID);
+            Order Order= await db.Orders.FindAsync(order.OrderID) ?? throw new HttpResponseException(HttpStatusCode.NotFound);
             db.Entry(Order).CurrentValues.SetValues(order);
             await db.SaveChangesAsync();
             return order;
@@ -121,9 +121,10 @@ namespace EJGrid.Controllers
             return StatusCode(HttpStatusCode.NoContent);
         }
 
-  
-    
-    
-      
+        protected override void Dispose(bool disposing)
+        {
+            db.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }

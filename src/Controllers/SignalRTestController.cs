@@ -34,10 +34,12 @@ namespace EJGrid.Controllers
 
         private List<Order> Data()
         {
-            NORTHWNDEntities db = new NORTHWNDEntities();
-            // Take without OrderBy leaves which five orders come back to the database.
-            List<Order> result = db.Orders.Take(5).ToList();
-            return result;
+            using (NORTHWNDEntities db = new NORTHWNDEntities())
+            {
+                // Take without OrderBy leaves which five orders come back to the database.
+                List<Order> result = db.Orders.Take(5).ToList();
+                return result;
+            }
         }
     }
 }
