@@ -16,7 +16,7 @@ namespace EJGrid.Models
         }
     }
 
-    public class Prodduct
+    public class Product
     {
         private int m_ProductID;
         private string m_ProductName;
@@ -41,7 +41,7 @@ namespace EJGrid.Models
         }
     }
 
-    public class EMployee
+    public class Employee
     {
         private int _trueCount;
         private int m_EmployeeID;
