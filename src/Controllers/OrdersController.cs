@@ -88,8 +88,8 @@ namespace EJGrid.Controllers
         // PUT: odata/Orders(5)
         public async Task<Order> Put(int key, Order order)
         {
-            Order Order= await db.Orders.FindAsync(order.OrderID) ?? throw new HttpResponseException(HttpStatusCode.NotFound);
-            db.Entry(Order).CurrentValues.SetValues(order);
+            Order existing = await db.Orders.FindAsync(order.OrderID) ?? throw new HttpResponseException(HttpStatusCode.NotFound);
+            db.Entry(existing).CurrentValues.SetValues(order);
             await db.SaveChangesAsync();
             return order;
         }

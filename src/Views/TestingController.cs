@@ -45,14 +45,14 @@ namespace EJGrid.Views
                 TestingHelper res = new TestingHelper();
                 // On success the reply is a fixed one-item rule list, not the rule that was
                 // posted.
-                List<GoalRuleViewModel> ticks = new List<GoalRuleViewModel>();
-                ticks.Add(new GoalRuleViewModel() {
+                List<GoalRuleViewModel> rules = new List<GoalRuleViewModel>();
+                rules.Add(new GoalRuleViewModel() {
                     BonusAmount = 123,
                     HighRange = 2,
                     LowRange = 1
                 });
                 res.error = false;
-                res.value = new JavaScriptSerializer().Serialize(ticks);
+                res.value = new JavaScriptSerializer().Serialize(rules);
                 return Json(res, JsonRequestBehavior.AllowGet);
             }            
         }
