@@ -37,8 +37,7 @@ namespace EJGrid.Controllers
             using (NORTHWNDEntities db = new NORTHWNDEntities())
             {
                 // Take without OrderBy leaves which five orders come back to the database.
-                List<Order> result = db.Orders.Take(5).ToList();
-                return result;
+                return db.Orders.Take(5).ToList();
             }
         }
     }
